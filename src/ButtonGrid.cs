@@ -128,7 +128,7 @@ public class ButtonGrid : MonoBehaviour {
 
             worldContainer.transform.SetParent(megaContainer.transform, false);
 
-            if (GridLogic.isEvlariaWorldIndex(i))
+            if (GridLogic.isXperiaWorldIndex(i))
             {
                 GameObject introducingContainer1 = (GameObject)Instantiate(promoWorldPrefab, worldContainer.transform.position, worldContainer.transform.rotation);
                 introducingContainer1.transform.SetParent(worldContainer.transform, true);

@@ -1685,7 +1685,7 @@ public class Grid : MonoBehaviour {
                 {
                     bSubstituted = true;
 
-                    if (pc.EMoving == TypeDefine.eDIRECTION.eDIRECTION_NONE)
+                    if (pc.EMoving == TypeDefine.eMOVESTATE.eMOVESTATE_STOPPED)
                     {
                         tile.desiredNormal.Set(0, 1, 0);
                     }

@@ -49,9 +49,8 @@ public static class LogicDB
     }
 
     /// <summary>
-    /// Inverse of LetterToVector for a board position. Cell 25 maps to 'z', but cells 26..34 map to
-    /// '1'..'9', one past what LetterToVector reads for the same cell, and from cell 35 on the
-    /// result is '?'.
+    /// Inverse of LetterToVector for a board position: cells 0..25 map to 'a'..'z', cells 26..35 to
+    /// '0'..'9', and from cell 36 on the result is '?'.
     /// </summary>
     public static char XYToLetter(int posX, int posY, Vector3 boardDim)
     {
@@ -62,9 +61,9 @@ public static class LogicDB
             return (char) (97 + c);
         }
 
-        if (c < 35)
+        if (c <= 35)
         {
-            return (char) (48 + c - 25);
+            return (char) (48 + c - 26);
         }
 
         return '?';

@@ -77,7 +77,7 @@ public class MovementLogic
 		int num = gridX;
 		int num2 = gridY;
 		BlockWallObject wall = grid.GetWall(num, num2, direction);
-		if (wall != null && wall.EState == EState.Close)
+		if (wall != null && wall.EState == eSTATE.eSTATE_ACTIVE)
 		{
 			return false;
 		}

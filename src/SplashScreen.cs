@@ -144,7 +144,6 @@ public class SplashScreen : MonoBehaviour {
 		TextAsset asset = (TextAsset) Resources.Load("bestmoves");
 		byte[] bestMoves = asset.bytes;
 		LogicDB.UpdateLevels(mapData, bestMoves);
-		game.Wmanager.AddMaps( mapData );
 	}
 
 	

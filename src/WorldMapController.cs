@@ -104,7 +104,7 @@ public class WorldMapController : MonoBehaviour {
             
             // disable if showing tutorial
             ButtonHandler handler = (ButtonHandler)GetComponent(typeof(ButtonHandler));
-            PreviewLogic preview = handler.previewLogic;
+            PopupLogic preview = handler.previewLogic;
             // Swipes count only when no slide is running and the preview popup is in its small
             // state.
             if (touch.phase==TouchPhase.Ended && !bAnimating && preview.EState == TypeDefine.ePOPUPSTATE.ePOPUPSTATE_SHOWLITTLE) {

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// <c> Sits on the PromoPopup and AdHint popups; GameManager hands it its popup </c>
+/// </summary>
+public class PromoPopupController : MonoBehaviour {
+	public GameObject popup;
+}
