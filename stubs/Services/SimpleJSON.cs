@@ -11,6 +11,8 @@ namespace SimpleJSON
 {
     public class JSONNode : IEnumerable<JSONNode>
     {
+        internal static readonly JsonSerializerOptions Options = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
         public virtual string Value
         {
             get { return string.Empty; }
@@ -119,7 +121,7 @@ namespace SimpleJSON
 
         public override string ToString()
         {
-            return JsonSerializer.Serialize(data);
+            return JsonSerializer.Serialize(data, Options);
         }
     }
 
@@ -179,7 +181,7 @@ namespace SimpleJSON
 
         public override string ToString()
         {
-            return "{" + string.Join(",", dict.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value)) + "}";
+            return "{" + string.Join(",", dict.Select(p => JsonSerializer.Serialize(p.Key, Options) + ":" + p.Value.ToString())) + "}";
         }
     }
 }

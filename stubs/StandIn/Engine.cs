@@ -26,7 +26,7 @@ namespace StandIn
 
         internal static readonly Dictionary<string, Object> Resources = new Dictionary<string, Object>();
         internal static bool BuildingPrefab;
-        internal static string PendingScene;
+        public static string PendingScene { get; internal set; }
 
         public static readonly List<string> PlayedClips = new List<string>();
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -186,6 +186,12 @@ namespace StandIn
             return !c.destroyed && !c.gameObject.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
         }
 
+        internal static void SendMessage(GameObject go, string methodName)
+        {
+            foreach (Component c in go.components.OfType<MonoBehaviour>().ToList())
+                Call(c, methodName);
+        }
+
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine co = new Coroutine { owner = owner, routine = routine };
@@ -206,9 +212,25 @@ namespace StandIn
             }));
         }
 
-        public static int RunningCoroutines
+        public static int PendingInvokes
         {
-            get { return coroutines.Count; }
+            get { return invokes.Count; }
+        }
+
+        /// <summary>Running behaviours whose Start has not been called yet.</summary>
+        public static int PendingStarts
+        {
+            get { return behaviours.Count(c => !started.Contains(c) && Running(c)); }
+        }
+
+        /// <summary>Calls a message such as OnApplicationQuit on every running behaviour.</summary>
+        public static void SendMessageToAll(string methodName)
+        {
+            foreach (Component c in behaviours.ToList())
+            {
+                if (Running(c))
+                    Call(c, methodName);
+            }
         }
 
         internal static void RequestDestroy(Object obj)
@@ -359,7 +381,11 @@ namespace StandIn
             for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(to, Remap(f.GetValue(from), map));
+                {
+                    // As the engine does: only the serialized fields are copied, the rest start anew.
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsStatic)
+                        f.SetValue(to, Remap(f.GetValue(from), map));
+                }
             }
         }
 
@@ -371,7 +397,7 @@ namespace StandIn
             if (value is Material m)
                 return new Material { color = m.color };
             if (value is UnityEngine.Events.UnityEvent e)
-                return e.Copy();
+                return e.Copy(o => Remap(o, map));
             if (value is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
             {
                 Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

@@ -47,11 +47,28 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>An event of an animation clip: once the state played (or the bool set true) named
+    /// stateName has run for time seconds, functionName is called on the object's scripts.</summary>
+    public class AnimationEvent
+    {
+        public string stateName;
+        public float time;
+        public string functionName;
+    }
+
     /// <summary>Remembers the state last played; its normalized time runs one unit a second.</summary>
     public class Animator : Behaviour
     {
+        public List<AnimationEvent> events = new List<AnimationEvent>();
         AnimatorStateInfo current;
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        readonly List<KeyValuePair<float, string>> pending = new List<KeyValuePair<float, string>>();
+
+        void Schedule(int trigger)
+        {
+            foreach (AnimationEvent e in events.Where(e => StringToHash(e.stateName) == trigger))
+                pending.Add(new KeyValuePair<float, string>(e.time, e.functionName));
+        }
 
         public string CurrentState
         {
@@ -71,6 +88,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             current = new AnimatorStateInfo { stateName = stateName, normalizedTime = normalizedTime };
+            Schedule(StringToHash(stateName));
         }
 
         public void Stop()
@@ -81,6 +99,8 @@ namespace UnityEngine
         public void SetBool(int id, bool value)
         {
             bools[id] = value;
+            if (value)
+                Schedule(id);
         }
 
         public bool GetBool(string name)
@@ -97,6 +117,18 @@ namespace UnityEngine
         void Update()
         {
             current.normalizedTime += Time.deltaTime;
+            for (int i = 0; i < pending.Count; i++)
+            {
+                float left = pending[i].Key - Time.deltaTime;
+                if (left > 0)
+                {
+                    pending[i] = new KeyValuePair<float, string>(left, pending[i].Value);
+                    continue;
+                }
+                string functionName = pending[i].Value;
+                pending.RemoveAt(i--);
+                Engine.SendMessage(gameObject, functionName);
+            }
         }
     }
 

@@ -138,7 +138,7 @@ namespace UnityEngine
 
         public static void Save()
         {
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
     }
 

@@ -10,6 +10,14 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
+        // Calls wired in a scene or prefab: a copy made by Instantiate points them at the copied targets.
+        readonly List<KeyValuePair<Object, System.Action<Object>>> persistent = new List<KeyValuePair<Object, System.Action<Object>>>();
+
+        /// <summary>The host's wiring of a scene: calls <paramref name="call"/> on <paramref name="target"/>.</summary>
+        public void AddPersistentListener<T>(T target, System.Action<T> call) where T : Object
+        {
+            persistent.Add(new KeyValuePair<Object, System.Action<Object>>(target, o => call((T)o)));
+        }
 
         public void AddListener(UnityAction call)
         {
@@ -21,15 +29,18 @@ namespace UnityEngine.Events
             listeners.Clear();
         }
 
-        internal UnityEvent Copy()
+        internal UnityEvent Copy(System.Func<object, object> remap)
         {
             UnityEvent copy = new UnityEvent();
-            copy.listeners.AddRange(listeners);
+            foreach (var call in persistent)
+                copy.persistent.Add(new KeyValuePair<Object, System.Action<Object>>((Object)remap(call.Key), call.Value));
             return copy;
         }
 
         public void Invoke()
         {
+            foreach (var call in persistent.ToArray())
+                call.Value(call.Key);
             foreach (UnityAction call in listeners.ToArray())
                 call();
         }
