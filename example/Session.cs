@@ -18,8 +18,9 @@ public class Session
     public float MinSettle = 2.5f;
     public float MaxSettle = 10f;
 
-    public Session()
+    public Session(float minSettle = 2.5f)
     {
+        MinSettle = minSettle;
         Engine.Reset();
         Scenes.Register();
         Application.LoadLevel("SplashScreen");
