@@ -46,12 +46,12 @@ public class StartTests : GameTest
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<MainMenu>());
         Assert.Equal(ids, LogicDB.LevelsNew.Select(l => l.Id));
         WorldManager worlds = GameManager.Instance.Wmanager;
-        Assert.Equal(new[] { 1, 2 }, worlds.ArrWorlds.Select(w => w.WorldID));
+        Assert.Equal(new[] { 1, 2, 3 }, worlds.ArrWorlds.Select(w => w.WorldID));
         MapObject[] maps = worlds.ArrWorlds.SelectMany(w => w.ArrMaps).ToArray();
         Assert.Equal(ids, maps.Select(m => m.MapID));
         Assert.Equal(maps.Select((m, i) => 2 * i), maps.Select(m => m.StarAmountToUnlock));
-        Assert.Equal(new[] { 0, 2 * worlds.ArrWorlds[0].ArrMaps.Count }, worlds.ArrWorlds.Select(w => w.StarLimitAmount));
-        Assert.Equal(new[] { 1, 2, 3, 4, 5, 1, 2 }, maps.Select(m => m.LocalMapNumber));
+        Assert.Equal(new[] { 0, 10, 14 }, worlds.ArrWorlds.Select(w => w.StarLimitAmount));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 1, 2, 1 }, maps.Select(m => m.LocalMapNumber));
         Assert.Equal(new[] { "0,5", "1,5" }, worlds.ArrWorlds[1].ArrMaps.Select(m => m.X + "," + m.Y));
         Assert.True(AudioManager.Instance.IsPlaying());
     }
