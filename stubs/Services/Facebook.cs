@@ -55,6 +55,9 @@ namespace Facebook.Unity
 
     public static class FB
     {
+        /// <summary>The Graph queries asked for, in order.</summary>
+        public static readonly List<string> Requests = new List<string>();
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -65,6 +68,7 @@ namespace Facebook.Unity
         internal static void Reset()
         {
             IsInitialized = false;
+            Requests.Clear();
         }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
@@ -89,6 +93,7 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
         {
+            Requests.Add(method + " " + query);
             string error = "No Facebook server for " + query;
             callback?.Invoke(new ErrorResult { Error = error, RawResult = ErrorReply(error) });
         }
