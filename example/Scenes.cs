@@ -320,6 +320,7 @@ public static class Scenes
         map.nextArrow = Btn("NextWorld", canvas.transform, map, m => m.MoveToNextAnimate()).gameObject;
         map.previousArrow = Btn("PreviousWorld", canvas.transform, map, m => m.MoveToPreviousAnimate()).gameObject;
         Btn("MainMenu", canvas.transform, () => Application.LoadLevel("MainMenu"));
+        Img("ThemeBackground", Ui("ThemeFrame", canvas.transform).AddComponent<UIColorizer>().transform);
     }
 
     static PopupLogic PreviewPopup(Transform parent, Camera cam)

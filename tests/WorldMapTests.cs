@@ -71,6 +71,7 @@ public class WorldMapTests : GameTest
 
         Game.Run("swipe l");
         Assert.Equal(2, GameManager.Instance.CurrentWorldID);
+        Assert.Equal(GridLogic.GetThemeColor(TypeDefine.eWORLDTHEME.eWORLDTHEME_THEME2), Find<Image>("ThemeBackground").color);
         Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "WorldLock");
 
         Game.Run("click MainMenu");
