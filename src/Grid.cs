@@ -1437,6 +1437,10 @@ public class Grid : MonoBehaviour {
 
     public void CheckForWin()
     {
+        // a level lost when its last piece fell into another colour's target is not won
+        if (bLose)
+            return;
+
         bool bPlayerMissingGoal = false;
 
         foreach (CoordinateObject player in arrPlayers)

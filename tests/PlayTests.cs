@@ -31,18 +31,22 @@ public class PlayTests : GameTest
         Assert.Equal("Star3Completed", Find<UnityEngine.Animator>("StarContainer").CurrentState);
     }
 
-    [Fact]
-    public void APieceInATargetOfAnotherColourLosesAndSavesNothing()
+    [Theory]
+    [InlineData("Crossing", "L", "5x5-Xbgs-Bw-Yj-*Bc-*Yu-Tdwc")]
+    [InlineData("Tutorial2", "URU", "4x4-Ba-Rm-*Bd-*Rp")]
+    public void APieceInATargetOfAnotherColourLosesAndSavesNothing(string level, string swipes, string id)
     {
-        StartLevel("Crossing");
-        Swipes("L");
+        StartLevel(level);
+        Swipes(swipes);
+        Game.Frames(2);
 
         Assert.True(Board.BLose);
         Assert.False(Board.BWin);
-        Assert.Null(CompletionLogic.GetPlayerProgress("5x5-Xbgs-Bw-Yj-*Bc-*Yu-Tdwc"));
+        Assert.Null(CompletionLogic.GetPlayerProgress(id));
+        Assert.Equal(0, CompletionLogic.GetTotalScore().Get());
         Assert.True(Find<UnityEngine.Transform>("StageFailed").gameObject.activeSelf);
-        Game.Frames(2);
         Assert.Contains("lose", Engine.PlayedClips);
+        Assert.DoesNotContain("win", Engine.PlayedClips);
     }
 
     [Fact]

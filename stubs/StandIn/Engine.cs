@@ -383,7 +383,7 @@ namespace StandIn
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     // As the engine does: only the serialized fields are copied, the rest start anew.
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsStatic)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsStatic)
                         f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
