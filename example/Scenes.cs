@@ -315,6 +315,8 @@ public static class Scenes
         grid.promoWorldPrefab = prefabs["Introducing"];
         grid.arrIntroducingSprites = Enumerable.Range(1, 21).Select(i => new Sprite("Introducing" + i)).ToArray();
         grid.popupWorldUnlock = prefabs["WorldUnlockPopup"];
+        grid.completedStarSprite = starCompleted;
+        grid.notcompletedStarSprite = starNotCompleted;
         map.worldLock = Inactive(Ui("WorldLock", canvas.transform));
         Img("LockIcon", map.worldLock.transform);
         map.nextArrow = Btn("NextWorld", canvas.transform, map, m => m.MoveToNextAnimate()).gameObject;

@@ -233,7 +233,7 @@ public class Session
 
     static void DescribeBoard(Grid grid, StringBuilder sb)
     {
-        if (grid.ArrPlayers == null)
+        if (grid.ArrPlayers == null || grid.BGridHidden)
             return;
         sb.AppendLine("board " + grid.name + " " + grid.XTiles + "x" + grid.ZTiles + " (x right, y up)");
         foreach (CoordinateObject o in grid.ArrPlayers)
