@@ -268,19 +268,8 @@ public static class Scenes
         GameObject audio = Obj("GLOBAL_AUDIO_MANAGER");
         AudioManager am = audio.AddComponent<AudioManager>();
         audio.AddComponent<AudioListener>();
-        am.sound_win = new AudioClip("win");
-        am.sound_lose = new AudioClip("lose");
-        am.sound_swipe = new AudioClip("swipe");
-        am.sound_fall = new AudioClip("fall");
-        am.sound_wrong_fall = new AudioClip("wrong_fall");
-        am.sound_teleport_in = new AudioClip("teleport_in");
-        am.sound_fence_turn_on = new AudioClip("fence_turn_on");
-        am.sound_fence_on = new AudioClip("fence_on");
-        am.sound_tutorial = new AudioClip("tutorial");
-        am.sound_alert = new AudioClip("alert");
-        am.sound_gift = new AudioClip("gift");
-        am.sound_button = new AudioClip("button");
-        am.sound_player_open = new AudioClip("player_open");
+        foreach (var clip in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
+            clip.SetValue(am, new AudioClip(clip.Name.Replace("sound_", string.Empty)));
         MainCamera();
         GameObject splash = Ui("SplashScreen", Canvas().transform);
         splash.AddComponent<SplashScreen>().mainMenu = prefabs["MainMenu"];
