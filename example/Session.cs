@@ -176,23 +176,17 @@ public class Session
         sb.AppendLine("scene: " + Engine.CurrentScene);
         List<Button> buttons = VisibleButtons();
         foreach (GameObject root in Engine.SceneObjects().Where(go => go.transform.parent == null))
-            Describe(root, sb, buttons, true);
+            Describe(root, sb, buttons);
         return sb.ToString();
     }
 
-    static void Describe(GameObject go, StringBuilder sb, List<Button> buttons, bool deep)
+    static void Describe(GameObject go, StringBuilder sb, List<Button> buttons)
     {
-        CanvasGroup page = go.GetComponent<CanvasGroup>();
-        if (!go.activeSelf || page != null && page.alpha <= 0)
+        if (!Visible(go))
             return;
         PopupLogic popup = go.GetComponent<PopupLogic>();
         if (popup != null)
-        {
-            if (popup.EState == TypeDefine.ePOPUPSTATE.ePOPUPSTATE_HIDDEN)
-                return;
             sb.AppendLine("popup " + go.name + ": " + popup.EState.ToString().Replace("ePOPUPSTATE_", string.Empty).ToLower());
-            deep = popup.EState == TypeDefine.ePOPUPSTATE.ePOPUPSTATE_SHOW;
-        }
         Text text = go.GetComponent<Text>();
         if (text != null && text.enabled)
             sb.AppendLine("text " + go.name + ": " + text.text.Replace("\n", " "));
@@ -206,7 +200,7 @@ public class Session
         if (music != null && music.isPlaying)
             sb.AppendLine("music " + music.clip.name);
         Animator animator = go.GetComponent<Animator>();
-        if (animator != null && animator.CurrentState != null && go.GetComponent<PopupLogic>() == null)
+        if (animator != null && animator.CurrentState != null && popup == null)
             sb.AppendLine("animation " + go.name + ": " + animator.CurrentState);
         Grid grid = go.GetComponent<Grid>();
         if (grid != null)
@@ -215,10 +209,7 @@ public class Session
             return;
         }
         foreach (Transform child in go.transform)
-        {
-            if (deep || popup != null)
-                Describe(child.gameObject, sb, buttons, deep);
-        }
+            Describe(child.gameObject, sb, buttons);
     }
 
     static string Cell(CoordinateObject o)

@@ -104,18 +104,6 @@ namespace StandIn
             Input.frameTouches = touches;
         }
 
-        public static void SetMouse(Vector3 position, bool down, bool up)
-        {
-            Input.mousePosition = position;
-            Input.mouseDown = down;
-            Input.mouseUp = up;
-        }
-
-        public static void SetAcceleration(Vector3 acceleration)
-        {
-            Input.acceleration = acceleration;
-        }
-
         static void ClearInput()
         {
             Input.frameTouches = new Touch[0];

@@ -259,11 +259,6 @@ namespace UnityEngine
             return go.GetComponent(type);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return go.GetComponents<T>();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return go.GetComponentsInChildren<T>(includeInactive);
@@ -337,16 +332,6 @@ namespace UnityEngine
         public Transform root
         {
             get { return parentTransform == null ? this : parentTransform.root; }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
         }
 
         public IEnumerator GetEnumerator()
@@ -445,11 +430,6 @@ namespace UnityEngine
         {
             rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
         }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
     }
 
     public class RectTransform : Transform
@@ -471,12 +451,6 @@ namespace UnityEngine
         {
             get { return localPosition; }
             set { localPosition = value; }
-        }
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
     }
 }

@@ -103,12 +103,6 @@ namespace UnityEngine
                 Schedule(id);
         }
 
-        public bool GetBool(string name)
-        {
-            bool value;
-            return bools.TryGetValue(StringToHash(name), out value) && value;
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return current;

@@ -38,8 +38,7 @@ namespace UnityEngine
         None,
         Space,
         A,
-        D,
-        Escape
+        D
     }
 
     public static class Input
