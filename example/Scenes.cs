@@ -225,16 +225,11 @@ public static class Scenes
         pages.creditsContent = Page("CreditsPage", popup.transform);
         pages.contactContent = Page("ContactPage", popup.transform);
         pages.tosContent = Page("TermsPage", popup.transform);
+        ButtonHandler handler = popup.gameObject.AddComponent<ButtonHandler>();
         Transform main = pages.settingsContent.transform;
-        Label("Connect", Btn("ConnectButton", main, () =>
-        {
-            if (FacebookLogic.IsFBLoggedIn())
-                FacebookLogic.CallFBLogout();
-            else
-                GameManager.Instance.FbLogic.CallFBLogin();
-        }).transform, "connect");
-        Btn("Music", main, () => AudioManager.Instance.BMusicMuted = !AudioManager.Instance.BMusicMuted);
-        Btn("Sound", main, () => AudioManager.Instance.BSoundMuted = !AudioManager.Instance.BSoundMuted);
+        Label("Connect", Btn("ConnectButton", main, handler, h => h.OnConnectPressed()).transform, "connect");
+        Btn("Music", main, handler, h => h.OnMusicPressed());
+        Btn("Sound", main, handler, h => h.OnSoundPressed());
         Btn("Credits", main, pages, p => p.SwitchToCredits());
         Btn("Contact", main, pages, p => p.SwitchToContact());
         Btn("Tos", main, pages, p => p.SwitchToTos());

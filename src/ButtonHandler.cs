@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Opens the shop popup and closes full popups, putting the stage preview or the game popup back
-/// to its little state.
+/// to its little state; the settings buttons: music and sound mute, Facebook connect.
 /// </summary>
 public class ButtonHandler : MonoBehaviour {
 
@@ -39,5 +39,27 @@ public class ButtonHandler : MonoBehaviour {
 	public void OnGameSettingsClosed() {
 		settingsLogic.HidePopup();
 		gameLogic.ShowLittlePopup();
+	}
+
+	public void OnMusicPressed() {
+		AudioManager audio = AudioManager.Instance;
+		audio.BMusicMuted = !audio.BMusicMuted;
+		PlayerPrefs.SetInt("MusicOn", audio.BMusicMuted ? 1 : 0);	// <c> 1 is muted, as SplashScreen reads it </c>
+		PlayerPrefs.Save();
+	}
+
+	public void OnSoundPressed() {
+		AudioManager audio = AudioManager.Instance;
+		audio.BSoundMuted = !audio.BSoundMuted;
+		PlayerPrefs.SetInt("SoundOn", audio.BSoundMuted ? 1 : 0);
+		PlayerPrefs.Save();
+	}
+
+	public void OnConnectPressed() {
+		if (FacebookLogic.IsFBLoggedIn()) {
+			FacebookLogic.CallFBLogout();
+		} else {
+			GameManager.Instance.FbLogic.CallFBLogin();
+		}
 	}
 }

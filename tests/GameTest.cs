@@ -18,7 +18,13 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", PrefsFile);
         Engine.LogToConsole = false;
-        // A new program: the game's own statics start empty too.
+        Restart();
+    }
+
+    /// <summary>A new program on the same PlayerPrefs file: the game's own statics start empty too.</summary>
+    protected void Restart()
+    {
+        session = null;
         LogicDB.LevelsNew.Clear();
         GridLogic.IIndex = 0;
     }

@@ -39,9 +39,8 @@ public class SettingsAndServicesTests : GameTest
     }
 
     [Fact]
-    public void MutingStopsTheMusicAndSilencesSounds()
+    public void MutingStopsTheMusicAndSilencesSoundsAndLastsToTheNextStart()
     {
-        AudioManager audio = AudioManager.Instance;
         Game.Run("click Settings");
         Game.Run("click Music");
         Assert.True(AudioManager.Instance.BMusicMuted);
@@ -52,11 +51,22 @@ public class SettingsAndServicesTests : GameTest
         AudioManager.Instance.PlaySound(AudioManager.eGAME_SOUND.GAME_SOUND_WIN);
         Assert.Empty(Engine.PlayedClips);
 
+        Restart();
+        Game.Settle();
+        Assert.True(AudioManager.Instance.BMusicMuted && AudioManager.Instance.BSoundMuted);
+        Assert.False(AudioManager.Instance.IsPlaying());
+
+        Game.Run("click Settings");
         Game.Run("click Music");
         Assert.True(AudioManager.Instance.IsPlaying());
         Game.Run("click Sound");
         AudioManager.Instance.PlaySound(AudioManager.eGAME_SOUND.GAME_SOUND_WIN);
         Assert.Equal(new[] { "menu_music", "win" }, Engine.PlayedClips);
+
+        Restart();
+        Game.Settle();
+        Assert.False(AudioManager.Instance.BMusicMuted || AudioManager.Instance.BSoundMuted);
+        Assert.True(AudioManager.Instance.IsPlaying());
     }
 
     [Fact]
