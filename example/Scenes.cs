@@ -196,13 +196,10 @@ public static class Scenes
         PopupLogic settings = SettingsPopup(root.transform);
         menu.playButton = Btn("Play", menuGo.transform, () => Application.LoadLevel("WorldMap")).gameObject;
         menu.playButton.AddComponent<Renderer>();
-        menu.menuButton = Btn("Settings", menuGo.transform, settings, s =>
-        {
-            s.EType = TypeDefine.ePOPUPTYPE.ePOPUPTYPE_SETTINGS;
-            s.ShowPopup();
-            s.GetComponent<PopupAnimations>().SwitchToMain();
-        }).gameObject;
+        menu.menuButton = SettingsButton(menuGo.transform, settings).gameObject;
         menu.menuButton.AddComponent<Renderer>();
+        ShopHud(menuGo.transform, out _);
+        ShopPopup(root.transform, null, null);
         Btn("Exit", menuGo.transform, dialog, d => d.OpenMenuExitConfirmationPopup());
         menu.nofbLayout = Ui("NoFacebookLayout", menuGo.transform);
         Btn("FacebookConnect", menu.nofbLayout.transform, () => GameManager.Instance.FbLogic.CallFBLogin());
@@ -240,6 +237,52 @@ public static class Scenes
             Btn("BackToSettings", page.transform, pages, p => p.SwitchToMain());
         }
         return popup;
+    }
+
+    /// <summary>Opens the settings popup on its main page.</summary>
+    static Button SettingsButton(Transform parent, PopupLogic settings)
+    {
+        return Btn("Settings", parent, settings, s =>
+        {
+            s.EType = TypeDefine.ePOPUPTYPE.ePOPUPTYPE_SETTINGS;
+            s.ShowPopup();
+            s.GetComponent<PopupAnimations>().SwitchToMain();
+        });
+    }
+
+    /// <summary>The shop popup; its ButtonHandler closes it back to the stage preview or the game
+    /// popup where one is given.</summary>
+    static PopupLogic ShopPopup(Transform parent, PopupLogic preview, PopupLogic game)
+    {
+        PopupLogic shopPopup = Popup("ShopPopup", parent);
+        ShopLogic shop = shopPopup.gameObject.AddComponent<ShopLogic>();
+        ButtonHandler shopHandler = shopPopup.gameObject.AddComponent<ButtonHandler>();
+        shopHandler.settingsLogic = shopPopup;
+        shopHandler.previewLogic = preview;
+        shopHandler.gameLogic = game;
+        shop.adInformationTxt = Label("AdInformation", shopPopup.transform);
+        shop.playButton = Btn("WatchAd", shopPopup.transform, shop, s => s.OnVideoAdPressed()).gameObject;
+        shop.closeButton = Btn("CloseShop", shopPopup.transform, shopPopup, s => s.HandleShopClose()).gameObject;
+        shop.movieReady = Img("MovieReady", shopPopup.transform).gameObject;
+        shop.movieUnready = Img("MovieUnready", shopPopup.transform).gameObject;
+        return shopPopup;
+    }
+
+    /// <summary>The hint counter with its badges and the Shop button.</summary>
+    static ShopButtonLogic ShopHud(Transform parent, out Button shop)
+    {
+        GameObject hud = Ui("Hud", parent);
+        ShopButtonLogic hint = hud.AddComponent<ShopButtonLogic>();
+        hint.hintGreen = Ui("HintArrow", hud.transform);
+        hint.hintGreen.AddComponent<Animator>();
+        hint.hintAmount = Label("HintAmount", hud.transform);
+        hint.amountAdd = Inactive(Img("HintAdd", hud.transform).gameObject);
+        hint.amountSub = Inactive(Img("HintSub", hud.transform).gameObject);
+        hint.amountZero = Inactive(Img("HintZero", hud.transform).gameObject);
+        hint.adAvailable = Img("AdAvailable", hud.transform).gameObject;
+        hint.adNotAvailable = Img("AdNotAvailable", hud.transform).gameObject;
+        shop = Btn("Shop", hud.transform, hint, h => h.OnShopPressed());
+        return hint;
     }
 
     static GameObject LevelButtonPrefab()
@@ -286,8 +329,15 @@ public static class Scenes
         ErrorPopup(canvas.transform);
         ButtonGrid grid = mapGo.AddComponent<ButtonGrid>();
         WorldMapController map = mapGo.AddComponent<WorldMapController>();
-        mapGo.AddComponent<ButtonHandler>().previewLogic = preview;
+        ButtonHandler mapHandler = mapGo.AddComponent<ButtonHandler>();
+        mapHandler.previewLogic = preview;
         preview.buttonGrid = grid;
+        PopupLogic settings = SettingsPopup(canvas.transform);
+        settings.buttonGrid = grid;
+        mapHandler.settingsLogic = settings;
+        SettingsButton(canvas.transform, settings);
+        ShopHud(canvas.transform, out _);
+        ShopPopup(canvas.transform, preview, null);
         grid.buttonPrefab = prefabs["LevelButton"].GetComponent<Button>();
         grid.menuCanvas = canvas.GetComponent<Canvas>();
         grid.mCamera = cam;
@@ -381,35 +431,21 @@ public static class Scenes
         dialog.gridToUse = grid;
         ErrorPopup(canvas.transform);
 
-        PopupLogic shopPopup = Popup("ShopPopup", canvas.transform);
-        ShopLogic shop = shopPopup.gameObject.AddComponent<ShopLogic>();
-        ButtonHandler shopHandler = shopPopup.gameObject.AddComponent<ButtonHandler>();
-        shopHandler.settingsLogic = shopPopup;
-        shopHandler.gameLogic = game;
-        shop.adInformationTxt = Label("AdInformation", shopPopup.transform);
-        shop.playButton = Btn("WatchAd", shopPopup.transform, shop, s => s.OnVideoAdPressed()).gameObject;
-        shop.closeButton = Btn("CloseShop", shopPopup.transform, shopPopup, s => s.HandleShopClose()).gameObject;
-        shop.movieReady = Img("MovieReady", shopPopup.transform).gameObject;
-        shop.movieUnready = Img("MovieUnready", shopPopup.transform).gameObject;
+        ShopPopup(canvas.transform, null, game);
+        PopupLogic settings = SettingsPopup(canvas.transform);
+        settings.gridToUse = grid;
+        gridHandler.settingsLogic = settings;
 
-        GameObject hud = Ui("Hud", canvas.transform);
-        ShopButtonLogic hint = hud.AddComponent<ShopButtonLogic>();
-        hint.hintGreen = Ui("HintArrow", hud.transform);
-        hint.hintGreen.AddComponent<Animator>();
-        hint.hintAmount = Label("HintAmount", hud.transform);
-        hint.amountAdd = Inactive(Img("HintAdd", hud.transform).gameObject);
-        hint.amountSub = Inactive(Img("HintSub", hud.transform).gameObject);
-        hint.amountZero = Inactive(Img("HintZero", hud.transform).gameObject);
-        hint.adAvailable = Img("AdAvailable", hud.transform).gameObject;
-        hint.adNotAvailable = Img("AdNotAvailable", hud.transform).gameObject;
-        Btn("Hint", hud.transform, hint, h => h.OnHintPressed());
-        game.shopButton = Btn("Shop", hud.transform, hint, h => h.OnShopPressed());
-        Btn("Reset", hud.transform, grid, g => g.ResetMap());
-        Btn("Back", hud.transform, dialog, d => d.OpenGameExitConfirmPopup());
-        Btn("NextLevel", hud.transform, () => GridLogic.SelectNextPrevMap(1));
-        Btn("PreviousLevel", hud.transform, () => GridLogic.SelectNextPrevMap(-1));
-        Btn("Solve", hud.transform, grid, g => g.Solve());
-        Btn("MainMenu", hud.transform, grid, g => g.MainMenu());
+        ShopButtonLogic hint = ShopHud(canvas.transform, out game.shopButton);
+        Transform hud = hint.transform;
+        Btn("Hint", hud, hint, h => h.OnHintPressed());
+        SettingsButton(hud, settings);
+        Btn("Reset", hud, grid, g => g.ResetMap());
+        Btn("Back", hud, dialog, d => d.OpenGameExitConfirmPopup());
+        Btn("NextLevel", hud, () => GridLogic.SelectNextPrevMap(1));
+        Btn("PreviousLevel", hud, () => GridLogic.SelectNextPrevMap(-1));
+        Btn("Solve", hud, grid, g => g.Solve());
+        Btn("MainMenu", hud, grid, g => g.MainMenu());
     }
 
     static TutorialLogic Tutorial(Transform parent)

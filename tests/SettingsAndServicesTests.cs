@@ -39,6 +39,18 @@ public class SettingsAndServicesTests : GameTest
     }
 
     [Fact]
+    public void SettingsClosedInALevelPutTheGamePopupBackLittle()
+    {
+        StartLevel("Tutorial1");
+        Game.Run("click Settings");
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_SHOW, Find<PopupLogic>("SettingsPopup").EState);
+
+        Game.Run("click CloseSettings");
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_HIDDEN, Find<PopupLogic>("SettingsPopup").EState);
+        Assert.Equal("PopupAnimationShowLittle", Find<PopupLogic>("GamePopup").GetComponent<Animator>().CurrentState);
+    }
+
+    [Fact]
     public void MutingStopsTheMusicAndSilencesSoundsAndLastsToTheNextStart()
     {
         Game.Run("click Settings");

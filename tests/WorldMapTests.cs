@@ -121,4 +121,20 @@ public class WorldMapTests : GameTest
         Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_SHOWLITTLE, Preview.EState);
         Assert.Empty(Object.FindObjectsOfType<Grid>());
     }
+
+    [Fact]
+    public void TheShopClosesAnOpenPreviewAndClosingItLeavesThePreviewLittle()
+    {
+        Game.Run("click Play");
+        Game.Run("click World1/1");
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_SHOW, Preview.EState);
+
+        Game.Run("click Shop");
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_SHOWLITTLE, Preview.EState);
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_SHOW, Find<PopupLogic>("ShopPopup").EState);
+
+        Game.Run("click CloseShop");
+        Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_HIDDEN, Find<PopupLogic>("ShopPopup").EState);
+        Assert.Equal("PopupAnimationShowLittle", Preview.GetComponent<Animator>().CurrentState);
+    }
 }
