@@ -49,11 +49,14 @@ public static class Scenes
             Label("IntroText", prefabs["Introducing"].transform);
             prefabs["WorldUnlockPopup"] = Ui("WorldUnlockPopup");
             Label("WorldUnlockText", prefabs["WorldUnlockPopup"].transform, "New world unlocked!");
+            Btn("CloseUnlock", prefabs["WorldUnlockPopup"].transform, prefabs["WorldUnlockPopup"], p => p.SetActive(false));
             prefabs["PromoPopup"] = Ui("PromoPopup");
-            prefabs["PromoPopup"].AddComponent<PromoPopupController>();
+            PromoPopupController promo = prefabs["PromoPopup"].AddComponent<PromoPopupController>();
+            Btn("ClosePromo", promo.transform, promo, c => c.ClosePopup());
             prefabs["AdHint"] = Ui("AdHint");
-            prefabs["AdHint"].AddComponent<PromoPopupController>();
-            Label("AdHintText", prefabs["AdHint"].transform, "Stuck? Watch an ad for a hint");
+            PromoPopupController adHint = prefabs["AdHint"].AddComponent<PromoPopupController>();
+            Label("AdHintText", adHint.transform, "Stuck? Watch an ad for a hint");
+            Btn("CloseAdHint", adHint.transform, adHint, c => c.ClosePopup());
             return prefabs;
         });
         Engine.RegisterResource("PromoPopup", prefabs["PromoPopup"]);

@@ -142,12 +142,15 @@ public class Session
         return Object.FindObjectsOfType<Grid>().FirstOrDefault(g => g.name == "Grid");
     }
 
-    /// <summary>In the game the direction goes to Grid.Move; elsewhere it is a touch swipe.</summary>
+    /// <summary>In the game the direction goes to Grid.Move, unless a popup in its full state covers
+    /// the board and takes the touch; elsewhere it is a touch swipe.</summary>
     public void Swipe(char direction)
     {
         Grid grid = GameGrid();
         if (grid != null)
         {
+            if (Object.FindObjectsOfType<PopupLogic>().Any(p => p.EState == TypeDefine.ePOPUPSTATE.ePOPUPSTATE_SHOW))
+                return;
             switch (direction)
             {
                 case 'l': grid.Move(TypeDefine.eDIRECTION.eDIRECTION_LEFT); break;

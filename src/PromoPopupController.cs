@@ -5,4 +5,8 @@ using UnityEngine;
 /// </summary>
 public class PromoPopupController : MonoBehaviour {
 	public GameObject popup;
+
+	public void ClosePopup() {
+		Destroy(popup);
+	}
 }

@@ -110,7 +110,8 @@ public class HintTests : GameTest
         Assert.Equal("AdHint(Clone)", popup.name);
         Assert.Same(popup.gameObject, popup.popup);
 
-        Object.Destroy(popup.gameObject);
+        Game.Run("click CloseAdHint");
+        Assert.Null(Object.FindObjectOfType<PromoPopupController>());
         Swipes("D");
         Game.Frames(5);
         Assert.Null(Object.FindObjectOfType<PromoPopupController>());
