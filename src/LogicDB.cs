@@ -239,9 +239,8 @@ public static class LogicDB
                         leveldef.Items.Add(gameBoardItem);
                         if (interactionSymbol != Convert.ToInt32('+'))
                         {
-                            // Walls with the same button cell reuse one button. The button is
-                            // still added to Items again, so a shared button appears more than
-                            // once in the list.
+                            // Walls with the same button cell reuse one button, which is added
+                            // to Items only once.
                             var button = leveldef.Items.FirstOrDefault(item => item.Type == GameBoardItem.ItemType.Button && item.Position == buttonTargetPos) ?? new GameBoardItem
                             {
                                 Position = buttonTargetPos,
@@ -252,7 +251,8 @@ public static class LogicDB
                                     ClosedWalls = new List<GameBoardItem>()
                                 }
                             };
-                            leveldef.Items.Add(button);
+                            if (!leveldef.Items.Contains(button))
+                                leveldef.Items.Add(button);
                             // '+' starts the wall open and the button closes it. '!' starts it
                             // closed and the button opens it. Any other state links the wall to no
                             // list.

@@ -102,7 +102,8 @@ public class TutorialLogic : MonoBehaviour {
     
     /// <summary>
     /// Tutorials 1, 4 and 5 wait for a specific swipe direction. A wrong swipe steps back, and
-    /// tutorial 1 then steps back again once the move ends. The others advance on any first move.
+    /// tutorial 1 then shows "Swipe right" again once the move ends. The others advance on any first
+    /// move.
     /// </summary>
     public void OnMoveStarted(TypeDefine.eDIRECTION eDir)
     {
@@ -139,6 +140,11 @@ public class TutorialLogic : MonoBehaviour {
         switch (activeTutorial)
         {
             case 1:
+			// A wrong swipe at "Swipe right" leaves base step 1: show "Swipe right" again.
+			if (actionIndex == 1 && goPrevOnFinish) {
+				goPrevOnFinish = false;
+				NextTutorialStep ();
+			}
 			// Step 3 is the base step after "Swipe right". Tutorial 1 advances to "Swipe up" only
 			// after the right move finishes.
 			if (actionIndex == 3) {

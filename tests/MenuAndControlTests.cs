@@ -130,8 +130,13 @@ public class MenuAndControlTests : GameTest
         StartLevel("Tutorial1");
         TutorialLogic tutorial = Object.FindObjectOfType<TutorialLogic>();
         Assert.Equal(2, tutorial.ActionIndex);
-        Swipes("U");
+        Board.Move(eDIRECTION.eDIRECTION_UP);
+        Engine.Step();
         Assert.Equal(1, tutorial.ActionIndex);
+        Game.Settle();
+        Assert.Equal("Swipe right", tutorial.TutorialTitleText.text);
+        Swipes("R");
+        Assert.True(Board.BWin);
     }
 
     [Fact]

@@ -23,11 +23,11 @@ public class StartTests : GameTest
             "Blocker None 0,4", "Blocker None 1,4", "Slider Red 2,4", "Slider Green 3,4", "Slider Green 4,4",
             "Target Red 5,4", "Target None 0,3",
             "Teleport Blue 6,3", "Teleport Blue -1,2",
-            "LaserWall None 3,3.5", "Button None 1,3", "LaserWall None 4,2.5", "Button None 1,3"
+            "LaserWall None 3,3.5", "Button None 1,3", "LaserWall None 4,2.5"
         }, level.Items.Select(Describe));
+        Assert.Equal(Enumerable.Range(0, 12), level.Items.Select(i => i.Id));
         Assert.Equal(GameBoardItem.TeleportDirectionEnum.Horizontal, level.Items[7].TeleportDirection);
         GameBoardItem button = level.Items[10];
-        Assert.Same(button, level.Items[12]);
         Assert.True(level.Items[9].IsOpened);
         Assert.False(level.Items[11].IsOpened);
         Assert.Equal(new[] { level.Items[9] }, button.affectedItems.OpenedWalls);
