@@ -195,9 +195,10 @@ public class ButtonGrid : MonoBehaviour {
         if (GameManager.Instance.CurrentMap != null)
         {
             MapData md = GetMapDataFromMapID(GameManager.Instance.CurrentMap.MapID);
-            // Plays the close animation on the tile of the map just played; md can be null if that
-            // map's world was locked and has no button.
-            AnimateButtonClose(md.buttongridIndex);
+            // Plays the close animation on the tile of the map just played; md is null if that
+            // map's world was locked and has no button, and then there is no tile to close.
+            if (md != null)
+                AnimateButtonClose(md.buttongridIndex);
         }
 
 

@@ -30,8 +30,10 @@ public class EnergyManager {
 			return;
 		}
 
-		// Runs only once a shop manager exists, then moves the sync point to now every frame.
-		lastSyncPoint = System.DateTime.Now;
+		// Runs only once a shop manager exists; the sync point moves to now once a full interval
+		// has passed.
+		if (GetTimeUntilNextEnergyInMillis() <= 0)
+			lastSyncPoint = System.DateTime.Now;
     }
 
     // Load the time from previous play session

@@ -29,6 +29,10 @@ public class PopupAnimations : MonoBehaviour {
 
 	public float fFadeSpeed = 3;
 
+	// The page switches running now; a new switch stops the one before it.
+	Coroutine settingsSwitch;
+	Coroutine worldMapSwitch;
+
 	// Use this for initialization
 	void Start () {
 
@@ -36,10 +40,10 @@ public class PopupAnimations : MonoBehaviour {
 		// Both page sets are optional; a popup may hold only one of them, so a null set is
 		// skipped.
 		if (settingsContent != null)
-			StartCoroutine(SwitchPage(settingsContent));
+			settingsSwitch = StartCoroutine(SwitchPage(settingsContent));
 
 		if (MapViewContent != null)
-			StartCoroutine(SwitchWorldMapPage(MapViewContent));
+			worldMapSwitch = StartCoroutine(SwitchWorldMapPage(MapViewContent));
 
 	}
 	
@@ -54,19 +58,25 @@ public class PopupAnimations : MonoBehaviour {
 	
 	public void SwitchToCredits()
 	{
-		StartCoroutine(SwitchPage(creditsContent));
+		if (settingsSwitch != null)
+			StopCoroutine(settingsSwitch);
+		settingsSwitch = StartCoroutine(SwitchPage(creditsContent));
 		AnalyticsLogic.NewDesignEvent("SettingsToCredits",-1);
 	}
 	
 	public void SwitchToContact()
 	{
-		StartCoroutine(SwitchPage(contactContent));
+		if (settingsSwitch != null)
+			StopCoroutine(settingsSwitch);
+		settingsSwitch = StartCoroutine(SwitchPage(contactContent));
 		AnalyticsLogic.NewDesignEvent("SettingsToContact",-1);
 	}
 	
 	public void SwitchToTos()
 	{
-		StartCoroutine(SwitchPage(tosContent));
+		if (settingsSwitch != null)
+			StopCoroutine(settingsSwitch);
+		settingsSwitch = StartCoroutine(SwitchPage(tosContent));
 		AnalyticsLogic.NewDesignEvent("SettingsToTos",-1);
 	}
 	
@@ -83,7 +93,9 @@ public class PopupAnimations : MonoBehaviour {
 				break;
 			}
 		}
-		StartCoroutine(SwitchPage(settingsContent));
+		if (settingsSwitch != null)
+			StopCoroutine(settingsSwitch);
+		settingsSwitch = StartCoroutine(SwitchPage(settingsContent));
 		AnalyticsLogic.NewDesignEvent("SettingsToMain",-1);
 	}
 	
@@ -180,16 +192,20 @@ public class PopupAnimations : MonoBehaviour {
 	
 	public void SwitchToHighScores()
 	{
+		if (worldMapSwitch != null)
+			StopCoroutine(worldMapSwitch);
 		if (FacebookLogic.IsFBLoggedIn()) {
-			StartCoroutine(SwitchWorldMapPage(HighscoreContent));
+			worldMapSwitch = StartCoroutine(SwitchWorldMapPage(HighscoreContent));
 		} else {
-			StartCoroutine(SwitchWorldMapPage(OwnScoreContent));
+			worldMapSwitch = StartCoroutine(SwitchWorldMapPage(OwnScoreContent));
 		}
 	}
 	
 	public void SwitchToMapView()
 	{
-		StartCoroutine(SwitchWorldMapPage(MapViewContent));
+		if (worldMapSwitch != null)
+			StopCoroutine(worldMapSwitch);
+		worldMapSwitch = StartCoroutine(SwitchWorldMapPage(MapViewContent));
 	}
 	
 	

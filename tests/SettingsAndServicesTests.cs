@@ -33,6 +33,11 @@ public class SettingsAndServicesTests : GameTest
         Game.Run("click BackToSettings");
         Assert.True(Shown("SettingsPage") && !Shown("TermsPage"));
         Assert.Equal(Vector3.one, Find<Button>("Tos").transform.localScale);
+        Game.Click("Credits");
+        Game.Frames(0.1f);
+        Game.Run("click Tos");
+        Assert.True(Shown("TermsPage") && !Shown("CreditsPage") && !Shown("SettingsPage"));
+        Game.Run("click BackToSettings");
 
         Game.Run("click CloseSettings");
         Assert.Equal(ePOPUPSTATE.ePOPUPSTATE_HIDDEN, Find<PopupLogic>("SettingsPopup").EState);
@@ -136,7 +141,10 @@ public class SettingsAndServicesTests : GameTest
         Assert.Contains("LastTime", File.ReadAllText(PrefsFile));
 
         PlayerPrefs.SetString("LastTime", DateTime.Now.AddSeconds(-120).ToString());
-        EnergyManager energy = new EnergyManager();
+        PlayerPrefs.Save();
+        Restart();
+        Game.Settle();
+        EnergyManager energy = GameManager.Instance.GetEnergyManager();
         Assert.InRange(energy.GetTimeUntilNextEnergyInMillis(), 178000, 180000);
         Assert.InRange(energy.GetTimeUntilNextEnergyInSeconds(), 178, 180);
     }

@@ -81,6 +81,21 @@ public class WorldMapTests : GameTest
     }
 
     [Fact]
+    public void BackFromALevelOfALockedWorldStillFinishesTheMap()
+    {
+        SaveProgress(2, 2, 2, 2, 2);
+        Game.Settle();
+        GridLogic.IIndex = LogicDB.GetMapArrayIndex(ids[7]);
+        GameManager.Instance.OpenGameScene(false);
+        Game.Settle();
+        Game.Run("click Back");
+        Game.Run("click Yes");
+
+        Assert.Equal("WorldMap", StandIn.Engine.CurrentScene);
+        Assert.NotNull(Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "WorldUnlockPopup(Clone)"));
+    }
+
+    [Fact]
     public void CongratulationsShowOnceWhenEveryLevelIsDone()
     {
         SaveProgress(3, 3, 3, 3, 3, 3, 3, 3);

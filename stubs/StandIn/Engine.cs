@@ -190,6 +190,11 @@ namespace StandIn
             return co;
         }
 
+        internal static void StopCoroutine(Coroutine co)
+        {
+            coroutines.Remove(co);
+        }
+
         internal static void Invoke(MonoBehaviour owner, string methodName, float time)
         {
             MethodInfo m = Find(owner.GetType(), methodName);
@@ -248,7 +253,7 @@ namespace StandIn
             foreach (Coroutine co in coroutines.ToList())
             {
                 bool more = false;
-                if (Running(co.owner))
+                if (Running(co.owner) && coroutines.Contains(co))
                     Guard(() => more = co.routine.MoveNext());
                 if (!more)
                     coroutines.Remove(co);

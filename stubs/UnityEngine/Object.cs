@@ -288,6 +288,11 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutine(routine);
+        }
+
         public void Invoke(string methodName, float time)
         {
             Engine.Invoke(this, methodName, time);
