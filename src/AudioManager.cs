@@ -88,7 +88,7 @@ public class AudioManager : MonoBehaviour
 		if(goNextSong != null){
 			if(currentsource != null){
 				currentsource.Stop();
-				Destroy(currentsource);
+				Destroy(currentsource.gameObject);
 			}
 			GameObject go = Instantiate(goNextSong) as GameObject;
 			currentsource = go.GetComponent<AudioSource>();

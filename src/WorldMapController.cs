@@ -262,16 +262,20 @@ public class WorldMapController : MonoBehaviour {
     /// button grid.
     /// </summary>
     public void MoveToPrevious() {
-        MoveContainer(1250);
+        int iStart = GameManager.Instance.CurrentWorldID;
 
         GameManager.Instance.SetPreviousWorld();
+        if (iStart != GameManager.Instance.CurrentWorldID)
+            MoveContainer(1250);
         UpdateData(false);
     }
 
     public void MoveToNext() {
-        MoveContainer(-1250);
+        int iStart = GameManager.Instance.CurrentWorldID;
 
         GameManager.Instance.SetNextWorld(false);
+        if (iStart != GameManager.Instance.CurrentWorldID)
+            MoveContainer(-1250);
         UpdateData(false);
     }
 }

@@ -71,7 +71,7 @@ public class SmallPartsTests : GameTest
     }
 
     [Fact]
-    public void GridControllerTiltsWithTheAAndDKeys()
+    public void GridControllerTiltsWithTheKeysAndTheDeviceWithinItsLimits()
     {
         Game.Settle();
         GameObject board = new GameObject("Board");
@@ -85,6 +85,14 @@ public class SmallPartsTests : GameTest
         Engine.PressKey(KeyCode.D);
         Engine.Step();
         Assert.Equal(0, board.transform.eulerAngles.z, 3);
+
+        foreach (float x in new[] { -1f, 1f, -1f })
+        {
+            Engine.SetAcceleration(new Vector3(x, 0, 0));
+            for (int i = 0; i < (x > 0 ? 300 : 30); i++)
+                Engine.Step();
+        }
+        Assert.InRange(board.transform.eulerAngles.z, 150, 151);
     }
 
     [Fact]

@@ -99,6 +99,12 @@ namespace StandIn
             Input.keysDown.Add(key);
         }
 
+        /// <summary>The device tilt, kept until set again.</summary>
+        public static void SetAcceleration(Vector3 tilt)
+        {
+            Input.acceleration = tilt;
+        }
+
         public static void SetTouches(params Touch[] touches)
         {
             Input.frameTouches = touches;
