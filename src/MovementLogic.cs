@@ -11,28 +11,28 @@ public class MovementLogic
 	public static void RecalculateDestinations(eDIRECTION eDirection, Grid grid)
 	{
 		List<CoordinateObject> arrPlayers = grid.ArrPlayers;
-		foreach (CoordinateObject current in arrPlayers)
+		foreach (CoordinateObject player in arrPlayers)
 		{
-			PlayerController component = current.gameObject.GetComponent<PlayerController>();
-			if (component != null)
-				component.Move(eDirection);
+			PlayerController controller = player.gameObject.GetComponent<PlayerController>();
+			if (controller != null)
+				controller.Move(eDirection);
 		}
 	}
 
 	public static bool IsGridAvailable(Grid grid, int gridX, int gridY)
 	{
 		List<CoordinateObject> arrBlocks = grid.ArrBlocks;
-		foreach (CoordinateObject current in arrBlocks)
+		foreach (CoordinateObject block in arrBlocks)
 		{
-			if (current.posY == gridY && current.posX == gridX)
+			if (block.posY == gridY && block.posX == gridX)
 			{
 				return false;
 			}
 		}
 		List<CoordinateObject> arrPlayers = grid.ArrPlayers;
-		foreach (CoordinateObject current2 in arrPlayers)
+		foreach (CoordinateObject player in arrPlayers)
 		{
-			if (current2.posY == gridY && current2.posX == gridX)
+			if (player.posY == gridY && player.posX == gridX)
 			{
 				return false;
 			}
@@ -42,28 +42,26 @@ public class MovementLogic
 
 	public static void GetNextGridPos(Grid grid, eDIRECTION direction, ref int gridX, ref int gridY)
 	{
-		int num = gridX;
-		int num2 = gridY;
-		int num3 = 0;
-		int num4 = 0;
+		int stepX = 0;
+		int stepY = 0;
 		switch (direction)
 		{
 			case eDIRECTION.eDIRECTION_LEFT:
-				num3--;
+				stepX--;
 				break;
 			case eDIRECTION.eDIRECTION_RIGHT:
-				num3++;
+				stepX++;
 				break;
 			case eDIRECTION.eDIRECTION_UP:
-				num4++;
+				stepY++;
 				break;
 			case eDIRECTION.eDIRECTION_DOWN:
-				num4--;
+				stepY--;
 				break;
 			
 		}
-		gridX = num + num3;
-		gridY = num2 + num4;
+		gridX += stepX;
+		gridY += stepY;
 	}
 
 	/// <summary>
@@ -74,57 +72,55 @@ public class MovementLogic
 	/// </summary>
 	public static bool IsNextGridAvailable(Grid grid, eDIRECTION direction, ref int gridX, ref int gridY, ref bool bTeleport)
 	{
-		int num = gridX;
-		int num2 = gridY;
-		BlockWallObject wall = grid.GetWall(num, num2, direction);
+		BlockWallObject wall = grid.GetWall(gridX, gridY, direction);
 		if (wall != null && wall.EState == eSTATE.eSTATE_ACTIVE)
 		{
 			return false;
 		}
-		int num3 = num;
-		int num4 = num2;
-		GetNextGridPos(grid, direction, ref num3, ref num4);
+		int nextX = gridX;
+		int nextY = gridY;
+		GetNextGridPos(grid, direction, ref nextX, ref nextY);
 		bTeleport = false;
-		foreach (TeleportObject current in grid.ArrTeleports)
+		foreach (TeleportObject teleport in grid.ArrTeleports)
 		{
-			if (current.posX == num && current.posY == num2)
+			if (teleport.posX == gridX && teleport.posY == gridY)
 			{
-				if (direction == eDIRECTION.eDIRECTION_LEFT && current.EDirection == eDIRECTION.eDIRECTION_LEFT)
+				if (direction == eDIRECTION.eDIRECTION_LEFT && teleport.EDirection == eDIRECTION.eDIRECTION_LEFT)
 				{
 					bTeleport = true;
 				}
-				if (direction == eDIRECTION.eDIRECTION_RIGHT && current.EDirection == eDIRECTION.eDIRECTION_RIGHT)
+				if (direction == eDIRECTION.eDIRECTION_RIGHT && teleport.EDirection == eDIRECTION.eDIRECTION_RIGHT)
 				{
 					bTeleport = true;
 				}
-				if (direction == eDIRECTION.eDIRECTION_UP && current.EDirection == eDIRECTION.eDIRECTION_UP)
+				if (direction == eDIRECTION.eDIRECTION_UP && teleport.EDirection == eDIRECTION.eDIRECTION_UP)
 				{
 					bTeleport = true;
 				}
-				if (direction == eDIRECTION.eDIRECTION_DOWN && current.EDirection == eDIRECTION.eDIRECTION_DOWN)
+				if (direction == eDIRECTION.eDIRECTION_DOWN && teleport.EDirection == eDIRECTION.eDIRECTION_DOWN)
 				{
 					bTeleport = true;
 				}
 				if (bTeleport)
 				{
-					num3 = current.TargetX;
-					num4 = current.TargetY;
+					nextX = teleport.TargetX;
+					nextY = teleport.TargetY;
 					break;
 				}
 			}
 		}
 		// Bounds are checked after teleport redirection, so a teleport target outside the grid
 		// blocks the move.
-		if (num3 < 0 || num4 < 0 || num3 >= grid.XTiles || num4 >= grid.ZTiles)
+		if (nextX < 0 || nextY < 0 || nextX >= grid.XTiles || nextY >= grid.ZTiles)
 		{
 			bTeleport = false;
 			return false;
 		}
-		bool result = IsGridAvailable(grid, num3, num4);
+		bool result = IsGridAvailable(grid, nextX, nextY);
 		if (result)
 		{
-			gridX = num3;
-			gridY = num4;
+			gridX = nextX;
+			gridY = nextY;
 		}
 		else
 		{
@@ -142,14 +138,14 @@ public class MovementLogic
 	{
 		Vector3 vDestination = controller.VDestination;
 		bool bTeleport = false;
-		int num = controller.playerObject.posX;
-		int num2 = controller.playerObject.posY;
+		int gridX = controller.playerObject.posX;
+		int gridY = controller.playerObject.posY;
 
-		if (IsNextGridAvailable(grid, controller.Direction, ref num, ref num2, ref bTeleport))
+		if (IsNextGridAvailable(grid, controller.Direction, ref gridX, ref gridY, ref bTeleport))
 		{
 			// Grid y maps to world z.
-			vDestination.x += (float)(num - controller.playerObject.posX) * grid.distanceBetweenTiles;
-			vDestination.z += (float)(num2 - controller.playerObject.posY) * grid.distanceBetweenTiles;
+			vDestination.x += (gridX - controller.playerObject.posX) * grid.distanceBetweenTiles;
+			vDestination.z += (gridY - controller.playerObject.posY) * grid.distanceBetweenTiles;
 			controller.BTeleporting = bTeleport;
 			if (bTeleport)
 			{
@@ -160,16 +156,16 @@ public class MovementLogic
 				int j = controller.playerObject.posY;
 				GetNextGridPos(grid, controller.Direction, ref i, ref j);
 
-				vDestination.x += (float)(i - controller.playerObject.posX) * grid.distanceBetweenTiles;
-				vDestination.z += (float)(j - controller.playerObject.posY) * grid.distanceBetweenTiles;
+				vDestination.x += (i - controller.playerObject.posX) * grid.distanceBetweenTiles;
+				vDestination.z += (j - controller.playerObject.posY) * grid.distanceBetweenTiles;
 				controller.VDestination = vDestination;
 			}
 			else
 			{
 				controller.VDestination = vDestination;
 			}
-			controller.playerObject.posX = num;
-			controller.playerObject.posY = num2;
+			controller.playerObject.posX = gridX;
+			controller.playerObject.posY = gridY;
 			return true;
 		}
 		return false;
