@@ -72,7 +72,7 @@ public class ButtonGrid : MonoBehaviour {
         Timer.Start("Create Worlds");
 
         int iIntroduceIndex = 0;
-        int iEvlariaIntroIndex = 0;
+        int iXperiaIntroIndex = 0;
         for (int i = 0; i < g.Wmanager.ArrWorlds.Count; i++)
         {
             GameObject worldContainer = new GameObject();
@@ -140,19 +140,19 @@ public class ButtonGrid : MonoBehaviour {
                 string strWorldNum = string.Empty;
                 // Only the first three promo worlds get an ordinal; a fourth would get an empty
                 // label.
-                if (iEvlariaIntroIndex == 0) {
+                if (iXperiaIntroIndex == 0) {
                     strWorldNum = " FIRST ";
                 }
-                if (iEvlariaIntroIndex == 1) {
+                if (iXperiaIntroIndex == 1) {
                     strWorldNum = " SECOND ";
                     
                 }
-                if (iEvlariaIntroIndex == 2) {
+                if (iXperiaIntroIndex == 2) {
                     strWorldNum = " THIRD ";
                 }
                 introducingContainer1.GetComponentInChildren<Text>().text = strWorldNum;
         
-                iEvlariaIntroIndex++;
+                iXperiaIntroIndex++;
             }
             else if (iIntroduceIndex >= 0 && iIntroduceIndex < 8)
             {
@@ -170,9 +170,8 @@ public class ButtonGrid : MonoBehaviour {
 
 
         Timer.End("Create Worlds");
-        GameManager ggg = GameManager.Instance;
         // Reset again because the loop left the current world past the last one.
-        ggg.GoToFirstWorld();
+        g.GoToFirstWorld();
 
         
         WorldMapController wmc = this.GetComponent<WorldMapController>();
@@ -312,7 +311,7 @@ public class ButtonGrid : MonoBehaviour {
 
         float fTileSize = 78.0f;
 
-        int iMapsRowLimit = 6;
+        int iMapsRowLimit = GameManager.WorldMapSizeX;
 
         float fX = 0;
         float fY = 0;

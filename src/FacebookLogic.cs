@@ -49,15 +49,15 @@ public class FacebookLogic : MonoBehaviour {
 	/// Queries the scores.
 	/// </summary>
 	public void QueryScores() {
-		// Reads every player's score for the app; the reply is handled in AuthCallback.
-		FB.API ("/app/scores?fields=score,user", HttpMethod.GET, AuthCallback);
+		// Reads every player's score for the app; the reply is handled in ScoresCallback.
+		FB.API ("/app/scores?fields=score,user", HttpMethod.GET, ScoresCallback);
 	}
 
 	/// <summary>
 	/// Scores callback. Loads all users scores 
 	/// </summary>
 	/// <param name="result">Result.</param>
-	private void AuthCallback(IGraphResult result) {
+	private void ScoresCallback(IGraphResult result) {
 		// Positions are counted from 1 in the order the API returns them, and myPos changes only
 		// when the signed-in user is in the list.
 		scoresList = Util.DeserializeScores (result.RawResult);

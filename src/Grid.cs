@@ -227,7 +227,7 @@ public class Grid : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        Screen.sleepTimeout =  (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout =  SleepTimeout.NeverSleep;
 
         CurrentLevelDef = GridLogic.GetLevelDefinitions();
 
@@ -410,8 +410,8 @@ public class Grid : MonoBehaviour {
 		
 		if( GameCamera != null )
 		{
-			Vector3 dummy;
-			dummy = new Vector3();
+			Vector3 vCameraOffset;
+			vCameraOffset = new Vector3();
 			
 			// cam position that looks at the center point
 			Vector3 center = vOrigo;
@@ -422,7 +422,7 @@ public class Grid : MonoBehaviour {
 			Vector3 vGridCenter = center;
 			center.z = center.z+0.5f;
 			
-			Vector3 vShadowCenter = center;
+			Vector3 vCameraPosition = center;
 			
 			
 			// support scene distance where the game was intended to be played an 9:16 resolution: get distance from center to screen edge, place the camera that far + safe zone from grid center
@@ -432,17 +432,17 @@ public class Grid : MonoBehaviour {
 				iMaxTilesOnAxis = ZTiles-1;
 			}
 			
-			dummy.x = 0;
+			vCameraOffset.x = 0;
 						
-			dummy.y = 6.5f+((float)iMaxTilesOnAxis - 3.0f)*1.3f;
+			vCameraOffset.y = 6.5f+(iMaxTilesOnAxis - 3.0f)*1.3f;
 			
-			dummy.z = 0;
+			vCameraOffset.z = 0;
 			
-			dummy = Quaternion.Euler(0, 0, 0)*dummy; // this looks.... redundant... :/
+			vCameraOffset = Quaternion.Euler(0, 0, 0)*vCameraOffset; // this looks.... redundant... :/
 			
-			vShadowCenter += dummy;
+			vCameraPosition += vCameraOffset;
 			
-			GameCamera.transform.position = vShadowCenter; 
+			GameCamera.transform.position = vCameraPosition; 
 			GameCamera.transform.LookAt(center);
 			
 			// Shadow position

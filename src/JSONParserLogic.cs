@@ -47,9 +47,9 @@ public class JSONParserLogic
         GameDBDef[] def = new GameDBDef[iLength];
         for (int i = 0; i < iLength; i++)
         {
-            SimpleJSON.JSONNode rent = ourArray[i];
+            SimpleJSON.JSONNode node = ourArray[i];
 
-            int originalGroupIndex = rent["Group"].AsInt;
+            int originalGroupIndex = node["Group"].AsInt;
             if (GameManager.Instance.isXperia())
             {
                 int wi = 0;
@@ -69,13 +69,13 @@ public class JSONParserLogic
 
             def[i] = new GameDBDef
             {
-                Name = rent["Name"],
-                Id = rent["Id"],
-                Solution = rent["Solution"],
+                Name = node["Name"],
+                Id = node["Id"],
+                Solution = node["Solution"],
                 WorldID = originalGroupIndex,
-                Comment = rent["Comment"],
-                BestMovesOffset = rent["BMOffs"].AsInt,
-                BestMovesLen = rent["BMLen"].AsInt
+                Comment = node["Comment"],
+                BestMovesOffset = node["BMOffs"].AsInt,
+                BestMovesLen = node["BMLen"].AsInt
             };
 
             // SimpleJSON yields null for a missing key here, so this normalises an absent Comment
@@ -84,10 +84,9 @@ public class JSONParserLogic
                 def[i].Comment = string.Empty;
         }
 
-        GameManager gInst = GameManager.Instance; 
         // Parsing also adds the maps to the world manager, so calling this twice registers them
         // twice.
-        gInst.Wmanager.AddMaps(def);
+        GameManager.Instance.Wmanager.AddMaps(def);
         return def;
     }
 

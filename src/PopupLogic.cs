@@ -360,17 +360,17 @@ public class PopupLogic : MonoBehaviour
 	{
 		// Instantiates a copy of gridToUse at the preview anchor. It does not load a scene,
 		// despite the method name.
-		Grid nuG = Instantiate(gridToUse, previewTransform.position, previewTransform.rotation) as Grid;
-		nuG.BUpdateGridTilt = false;
-		nuG.vOrigo = previewTransform.position;
-		nuG.bUseOrigo = false;
+		Grid newGrid = Instantiate(gridToUse, previewTransform.position, previewTransform.rotation) as Grid;
+		newGrid.BUpdateGridTilt = false;
+		newGrid.vOrigo = previewTransform.position;
+		newGrid.bUseOrigo = false;
 		
 		if (bHide)
 		{
-			nuG.BHideGrid = true;
+			newGrid.BHideGrid = true;
 		}
 		
-		this.currentGrid = nuG;
+		this.currentGrid = newGrid;
 	}
 	
 	public void OpenMenuExitConfirmationPopup()
@@ -591,12 +591,11 @@ public class PopupLogic : MonoBehaviour
 		{
 			this.lastUsedMapData.grid.AnimateButtonClose(this.lastUsedMapData.buttongridIndex);
 		}
-		string nextMapID = mapID;
 		// GridLogic's index has to point at the new map before the preview grid is instantiated,
 		// because LoadGameSceneAdditional builds the grid from it.
-		GridLogic.UpdateIndexByMapId(nextMapID);
+		GridLogic.UpdateIndexByMapId(mapID);
 		
-		this.lastUsedMapData = this.buttonGrid.GetMapDataFromMapID(nextMapID);
+		this.lastUsedMapData = this.buttonGrid.GetMapDataFromMapID(mapID);
 		if (this.lastUsedMapData != null)
 		{
 			this.lastUsedMapData.grid.AnimateButtonOpen(this.lastUsedMapData.buttongridIndex);
@@ -622,8 +621,7 @@ public class PopupLogic : MonoBehaviour
 		// Only maps whose star requirement the player has met can be opened.
 		if (mapData.starsRequired <= GameManager.Instance.Wmanager.ITotalStarAmount)
 		{
-			int i = LogicDB.GetMapArrayIndex(mapData.mapID); 
-			GridLogic.IIndex = i;
+			GridLogic.IIndex = LogicDB.GetMapArrayIndex(mapData.mapID);
 			InitPopupData(mapData);
 			ShowStagePreviewPopup();
 			mapData.grid.AnimateButtonOpen(mapData.buttongridIndex);
@@ -784,8 +782,7 @@ public class PopupLogic : MonoBehaviour
 		{
 			fScoreScrollTime -= Time.deltaTime;
 			// Advances linearly over 2 seconds, so adding 1000 shows about 500 after 1 second.
-			int amount = (int)(((amountToAdd)) * (1 - (fScoreScrollTime / fMaxTime)));
-			currentscore = basescore + (int)(((amountToAdd)) * (1 - (fScoreScrollTime / fMaxTime)));;
+			currentscore = basescore + (int)(((amountToAdd)) * (1 - (fScoreScrollTime / fMaxTime)));
 			if (currentscore > target)
 			{
 				currentscore = target;
@@ -989,7 +986,7 @@ public class PopupLogic : MonoBehaviour
 				2.4f, 
 				-0.35f);
 				
-			((Component)g).gameObject.transform.position = gridPos;
+			g.gameObject.transform.position = gridPos;
 			
 			// Larger boards get a smaller preview scale: a 5x6 board gives 0.875 - (30 / 3) * 0.1
 			// = -0.125, clamped up to 0.35, while a 2x3 board gives 0.675.
@@ -1016,7 +1013,7 @@ public class PopupLogic : MonoBehaviour
 			vNewScale.y = vScale.y*fDesiredScale;
 			vNewScale.z = vScale.z*fDesiredScale;
 			
-			((Component)g).gameObject.transform.localScale = vNewScale;
+			g.gameObject.transform.localScale = vNewScale;
 			
 			// This is the popups pivotpoint.
 			Vector3 gridPos = new Vector3(
@@ -1027,8 +1024,8 @@ public class PopupLogic : MonoBehaviour
 			// The grid slides sideways as it shrinks, toward the swipe direction: at scale 0.5 the
 			// offset is sin(pi/4) * 0.8, about 0.57 units, and at scale 0 it is the full 0.8.
 			gridPos.x += Mathf.Sin((Mathf.PI / 2) * (1 - fDesiredScale)) * Mathf.Sign(this.lp.x - this.fp.x) * 0.8f;
-			((Component)g).gameObject.transform.position = gridPos; 
-			((Component)g).gameObject.transform.localEulerAngles = new Vector3(0, 0, -Mathf.Sign(lp.x - fp.x) * (1 - fDesiredScale) * 90.0f);
+			g.gameObject.transform.position = gridPos; 
+			g.gameObject.transform.localEulerAngles = new Vector3(0, 0, -Mathf.Sign(lp.x - fp.x) * (1 - fDesiredScale) * 90.0f);
 		}
 	}
 
@@ -1192,7 +1189,7 @@ public class PopupLogic : MonoBehaviour
 					// Swipe progress maps horizontal drag to grid scale: with dragDistance 200 px,
 					// a 50 px drag gives 1 - 50/200 = 0.75, and any drag of 200 px or more clamps
 					// to 0.
-					this.swipeScaler = 1.0f - ((float)Math.Abs(fp.x - lp.x)) / (float)this.dragDistance;
+					this.swipeScaler = 1.0f - Math.Abs(fp.x - lp.x) / this.dragDistance;
 					this.swipeScaler = Mathf.Clamp(this.swipeScaler, 0.0f, 1.0f);
     				this.ScaleGrid(this.swipeScaler);
 				}

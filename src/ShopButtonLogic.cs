@@ -43,10 +43,10 @@ public class ShopButtonLogic : MonoBehaviour
     public void OnHintPressed()
     {
         ShopManager shopManager = GameManager.Instance.GetShopManager();
-        int hintAmount = shopManager.getHintCount();
+        int hintCount = shopManager.getHintCount();
 		// With hints left, in game: consume one only when the grid yields a direction. With none
 		// left, in game: play the zero animation. Anywhere else: open the shop.
-		if (hintAmount > 0 && GameManager.Instance.GetCurrentState () == TypeDefine.eCURRENTSTATE.eCURRENTSTATE_GAME) {
+		if (hintCount > 0 && GameManager.Instance.GetCurrentState () == TypeDefine.eCURRENTSTATE.eCURRENTSTATE_GAME) {
 			if (currentGrid != null) {
 				// Refused while a hint is showing, a move is in progress or the level has ended,
 				// so no hint is spent.
@@ -88,7 +88,7 @@ public class ShopButtonLogic : MonoBehaviour
                     AnalyticsLogic.NewDesignEvent("HintUnsolvable", -1);
 				}
 			}
-		} else if (hintAmount == 0 && GameManager.Instance.GetCurrentState () == TypeDefine.eCURRENTSTATE.eCURRENTSTATE_GAME) {
+		} else if (hintCount == 0 && GameManager.Instance.GetCurrentState () == TypeDefine.eCURRENTSTATE.eCURRENTSTATE_GAME) {
 			AnimateAddHint (0);
 		} else {
 			OpenShop ();
