@@ -98,6 +98,6 @@ public class EnergyManager {
 
         int remainingTime = ciTimeOfOneEnergy.Get() - (int)(spentTime.TotalMilliseconds);
 
-        return (float)remainingTime / 1000.0f;
+        return remainingTime / 1000.0f;
     }
 }

@@ -447,7 +447,7 @@ public static class LogicDB
 				// Record layout: byte 1 is the direction letter U/D/L/R and byte 2 is the repeat
 				// count.
 				var dir = (char)bestMovesBytes[idx + 1];
-				repeatCount = (int)bestMovesBytes[idx + 2];
+				repeatCount = bestMovesBytes[idx + 2];
 
 				switch (dir)
 				{

@@ -44,8 +44,7 @@ public class MapObject {
 	public int StarAmountToUnlock
 	{
 		get { return this.starAmountToUnlock; }
-		// The cast is a no-op because the value is already an int.
-		set { this.starAmountToUnlock = (int)value; }
+		set { this.starAmountToUnlock = value; }
 	}
 	//-------------------------------------------
 
@@ -67,7 +66,7 @@ public class MapObject {
 	public int X
 	{
 		get { return this.x; }
-		set { this.x = (int)value; }
+		set { this.x = value; }
 	}
 	//-------------------------------------------
 
@@ -79,7 +78,7 @@ public class MapObject {
 	public int Y
 	{
 		get { return this.y; }
-		set { this.y = (int)value; }
+		set { this.y = value; }
 	}
 	//-------------------------------------------
 
@@ -91,7 +90,7 @@ public class MapObject {
 	public int GlobalMapNumber
 	{
 		get { return this.globalMapNumber; }
-		set { this.globalMapNumber = (int)value; }
+		set { this.globalMapNumber = value; }
 	}
 	//-------------------------------------------
 	
@@ -102,7 +101,7 @@ public class MapObject {
 	public int LocalMapNumber
 	{
 		get { return this.localMapNumber; }
-		set { this.localMapNumber = (int)value; }
+		set { this.localMapNumber = value; }
 	}
 	//-------------------------------------------
 

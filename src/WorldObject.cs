@@ -36,7 +36,7 @@ public class WorldObject {
 	public int InitUnlockedMaps
 	{
 		get { return this.initUnlockedMaps; }
-		set { this.initUnlockedMaps = (int) value; }
+		set { this.initUnlockedMaps = value; }
 	}
 	//-------------------------------------------
 	
@@ -83,7 +83,7 @@ public class WorldObject {
 	public int StarLimitAmount
 	{
 		get { return this.starLimitAmount; }
-		set { this.starLimitAmount = (int)value; }
+		set { this.starLimitAmount = value; }
 	}
 	//-------------------------------------------
 	
