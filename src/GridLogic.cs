@@ -196,9 +196,8 @@ public class GridLogic : MonoBehaviour
             codeContainer = new List<string>();
             int i = 0;
             int xi = 0;
-            // Must stay at 20 so the rebuilt table matches hexColorCodes in length.
-            // isXperiaWorldIndex must also yield exactly three hits, or xperiaColorCodes overruns.
-            for (int a = 0; a < 20; a++)
+            // isXperiaWorldIndex must yield exactly three hits, or xperiaColorCodes overruns.
+            for (int a = 0; a < hexColorCodes.Length; a++)
             {
                 if (isXperiaWorldIndex(a))
                 {

@@ -359,8 +359,6 @@ public class PopupAnimations : MonoBehaviour {
             score = prog.score;
         }
 
-        CryptedInt iTotal = CompletionLogic.GetTotalScore();
-
         Text[] arrUpdSc = this.GetComponentsInChildren<Text>();
         foreach (Text t in arrUpdSc)
         {

@@ -137,7 +137,6 @@ public class SplashScreen : MonoBehaviour {
 
 	private void InitLevels()
 	{
-		GameManager game = GameManager.Instance;
 		GameDBDef [] mapData = JSONParserLogic.GetMapData();
 		// Resources.Load returns null if the bestmoves asset is missing, and reading bytes would
 		// then throw.

@@ -180,7 +180,6 @@ public class WorldMapController : MonoBehaviour {
         }
 
         int iStart = GameManager.Instance.CurrentWorldID;
-        int iStarAmount = GameManager.Instance.Wmanager.ITotalStarAmount;
 
         GameManager.Instance.SetPreviousWorld();
         if (iStart != GameManager.Instance.CurrentWorldID) {
